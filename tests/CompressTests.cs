@@ -1,0 +1,82 @@
+using System;
+using System.IO;
+using System.Linq;
+using RLE_Compress;
+using Xunit;
+
+namespace RLE_Compress.Tests
+{
+    public class CompressTests
+    {
+        private static Byte[] read(Stream stream)
+        {
+            MemoryStream ms = new MemoryStream();
+            stream.CopyTo(ms);
+            return ms.ToArray();
+        }
+
+        private static Byte[] bytes(params UInt16[] words)
+        {
+            return words.SelectMany(w => BitConverter.GetBytes(w)).ToArray();
+        }
+
+        private static UInt16[] words(Byte[] src)
+        {
+            return Enumerable.Range(0, src.Length / 2).Select(i => BitConverter.ToUInt16(src, i * 2)).ToArray();
+        }
+
+        [Fact]
+        public void compressRleWritesDiffAndSameBlocks()
+        {
+            UInt16[] src = { 1, 2, 3, 7, 7, 7, 7, 9, 9 };
+            ICompress compressor = new Compress_RLE();
+
+            Byte[] stream = read(compressor.compress(src));
+
+            Assert.Equal(bytes(3, 1, 2, 3, 0x8004, 7, 2, 9, 9), stream);
+            Assert.Equal(stream.Length, compressor.imageCompressedSize);
+            Assert.Equal(stream, read(compressor.compress(bytes(src))));
+        }
+
+        [Fact]
+        public void decompressRleGivesBackDataPastTheWindow()
+        {
+            // differing values up to just before 0x7fff, then a run that crosses it
+            UInt16[] src = Enumerable.Range(0, 0x7ff0).Concat(Enumerable.Repeat(7, 300)).Concat(Enumerable.Range(1, 5))
+                .Select(v => (UInt16)v).ToArray();
+
+            Byte[] compressed = read(new Compress_RLE().compress(src));
+
+            Assert.Equal(bytes(src), read(new Decompress_RLE().decompress(words(compressed))));
+        }
+
+        [Fact]
+        public void decompressFileKeepsCountAndDecompressesEveryImage()
+        {
+            UInt16[] first = { 1, 2, 3, 7, 7, 7, 7, 9, 9 };
+            UInt16[] second = { 4, 4, 4, 4, 5, 6, 8 };
+            ICompress compressor = new Compress_RLE();
+            String file = Path.GetTempFileName();
+            using (BinaryWriter writer = new BinaryWriter(File.Create(file)))
+            {
+                Byte[] firstStream = read(compressor.compress(first));
+                Byte[] secondStream = read(compressor.compress(second));
+                writer.Write((UInt16)2);
+                writer.Write((UInt32)0);
+                writer.Write(compressor.imageFormat);
+                writer.Write(firstStream.Length);
+                writer.Write((UInt32)firstStream.Length);
+                writer.Write(compressor.imageFormat);
+                writer.Write(secondStream.Length);
+                writer.Write(firstStream);
+                writer.Write(secondStream);
+            }
+
+            Byte[] result = read(new Decompress_RLE().decompress(file));
+            File.Delete(file);
+
+            Assert.Equal(2, BitConverter.ToUInt16(result, 0));
+            Assert.Equal(bytes(first.Concat(second).ToArray()), result.Skip(2 + 2 * 10).ToArray());
+        }
+    }
+}
