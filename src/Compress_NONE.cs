@@ -65,6 +65,7 @@ namespace RLE_Compress
             MemoryStream ms = new MemoryStream();
 
             ms.Write(src, 0, src.Length);
+            imageCompressedSize = (int)ms.Length;
 
             ms.Seek(0, SeekOrigin.Begin);
 

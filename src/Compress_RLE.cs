@@ -119,6 +119,7 @@ namespace RLE_Compress
 
                 ms.Write(tmpByte, 0, tmpByte.Length);
                 imageCompressedSize = (int)ms.Length;
+                ms.Seek(0, SeekOrigin.Begin);
 
                 tmpByte = null;
                 return ms;

@@ -120,6 +120,7 @@ namespace RLE_Compress
 
                 ms.Write(tmpByte, 0, tmpByte.Length);
                 imageCompressedSize = (int)ms.Length;
+                ms.Seek(0, SeekOrigin.Begin);
 
                 tmpByte = null;
                 return ms;
@@ -146,7 +147,7 @@ namespace RLE_Compress
                     else
                     {
                         tmpByte = new Byte[tmp * 2 + 3];
-                        tmpByte[0] = (Byte)tmp;
+                        tmpByte[0] = 127;
                         tmp -= 127;
                         tmpByte[1] = (Byte)tmp;
                         tmpByte[2] = (Byte)(tmp >> 8);
@@ -172,7 +173,7 @@ namespace RLE_Compress
                     else
                     {
                         tmpByte = new Byte[5];
-                        tmpByte[0] = (Byte)(tmp | 0x80);   // 동일 블럭은 최상위 비트를 set 시켜준다.
+                        tmpByte[0] = (Byte)(127 | 0x80);   // 동일 블럭은 최상위 비트를 set 시켜준다.
                         tmp -= 127;
                         tmpByte[1] = (Byte)(tmp | 0x8000);
                         tmpByte[2] = (Byte)((tmp | 0x8000) >> 8);

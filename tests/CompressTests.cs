@@ -39,6 +39,39 @@ namespace RLE_Compress.Tests
         }
 
         [Fact]
+        public void compressNoneStoresDataAsItIs()
+        {
+            ICompress compressor = new Compress_NONE();
+
+            Byte[] stream = read(compressor.compress(new UInt16[] { 1, 0x0203, 0xfffe }));
+
+            Assert.Equal(new Byte[] { 1, 0, 3, 2, 0xfe, 0xff }, stream);
+            Assert.Equal(stream.Length, compressor.imageCompressedSize);
+            Assert.Equal(1, compressor.imageFormat);
+        }
+
+        [Fact]
+        public void compressFewerThanThreeValuesReadsFromStart()
+        {
+            foreach (ICompress compressor in new ICompress[] { new Compress_RLE(), new Compress_RLE2() })
+            {
+                Assert.Equal(new Byte[] { 5, 0, 6, 0 }, read(compressor.compress(new UInt16[] { 5, 6 })));
+            }
+        }
+
+        [Fact]
+        public void compressRle2WritesShortAndLongHeaders()
+        {
+            ICompress compressor = new Compress_RLE2();
+            UInt16[] differing = Enumerable.Range(0, 200).Select(v => (UInt16)v).ToArray();
+
+            Assert.Equal(new Byte[] { 3, 1, 0, 2, 0, 3, 0, 0x84, 7, 0, 2, 9, 0, 9, 0 },
+                read(compressor.compress(new UInt16[] { 1, 2, 3, 7, 7, 7, 7, 9, 9 })));
+            Assert.Equal(new Byte[] { 0x7f, 0x49, 0 }.Concat(bytes(differing)), read(compressor.compress(differing)));
+            Assert.Equal(new Byte[] { 0xff, 0xad, 0x80, 9, 0 }, read(compressor.compress(Enumerable.Repeat((UInt16)9, 300).ToArray())));
+        }
+
+        [Fact]
         public void decompressRleGivesBackDataPastTheWindow()
         {
             // differing values up to just before 0x7fff, then a run that crosses it
