@@ -175,8 +175,8 @@ namespace RLE_Compress
                         tmpByte = new Byte[5];
                         tmpByte[0] = (Byte)(127 | 0x80);   // 동일 블럭은 최상위 비트를 set 시켜준다.
                         tmp -= 127;
-                        tmpByte[1] = (Byte)(tmp | 0x8000);
-                        tmpByte[2] = (Byte)((tmp | 0x8000) >> 8);
+                        tmpByte[1] = (Byte)tmp;
+                        tmpByte[2] = (Byte)(tmp >> 8);
                         ssd.sameBlock.Read(tmpByte, 3, 2);
                         ms.Write(tmpByte, 0, tmpByte.Length);
                     }

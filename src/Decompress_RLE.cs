@@ -67,8 +67,7 @@ namespace RLE_Compress
             UInt16 nImgCount = BitConverter.ToUInt16(origStr, 0);
             UInt32[] imageBegin = new UInt32[nImgCount];
             Byte[] imageFormat = new Byte[2 + nImgCount * 10];
-            imageFormat[0] = origStr[0];
-            imageFormat[1] = origStr[1];
+            Array.Copy(origStr, imageFormat, imageFormat.Length);
 
 
             for (int i = 0; i < nImgCount; ++i)

@@ -68,7 +68,7 @@ namespace RLE_Compress.Tests
             Assert.Equal(new Byte[] { 3, 1, 0, 2, 0, 3, 0, 0x84, 7, 0, 2, 9, 0, 9, 0 },
                 read(compressor.compress(new UInt16[] { 1, 2, 3, 7, 7, 7, 7, 9, 9 })));
             Assert.Equal(new Byte[] { 0x7f, 0x49, 0 }.Concat(bytes(differing)), read(compressor.compress(differing)));
-            Assert.Equal(new Byte[] { 0xff, 0xad, 0x80, 9, 0 }, read(compressor.compress(Enumerable.Repeat((UInt16)9, 300).ToArray())));
+            Assert.Equal(new Byte[] { 0xff, 0xad, 0, 9, 0 }, read(compressor.compress(Enumerable.Repeat((UInt16)9, 300).ToArray())));
         }
 
         [Fact]
@@ -84,7 +84,7 @@ namespace RLE_Compress.Tests
         }
 
         [Fact]
-        public void decompressFileKeepsCountAndDecompressesEveryImage()
+        public void decompressFileKeepsHeaderAndDecompressesEveryImage()
         {
             UInt16[] first = { 1, 2, 3, 7, 7, 7, 7, 9, 9 };
             UInt16[] second = { 4, 4, 4, 4, 5, 6, 8 };
@@ -105,10 +105,11 @@ namespace RLE_Compress.Tests
                 writer.Write(secondStream);
             }
 
+            Byte[] header = File.ReadAllBytes(file).Take(2 + 2 * 10).ToArray();
             Byte[] result = read(new Decompress_RLE().decompress(file));
             File.Delete(file);
 
-            Assert.Equal(2, BitConverter.ToUInt16(result, 0));
+            Assert.Equal(header, result.Take(2 + 2 * 10).ToArray());
             Assert.Equal(bytes(first.Concat(second).ToArray()), result.Skip(2 + 2 * 10).ToArray());
         }
     }
