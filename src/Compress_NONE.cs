@@ -44,15 +44,15 @@ namespace RLE_Compress
         /// <returns>자료가 담긴 Stream</returns>
         public Stream compress(UInt16[] src)
         {
-            Byte[] tmpby = new Byte[src.Length * 2];
+            Byte[] tmpByte = new Byte[src.Length * 2];
 
             for (int i = 0; i < src.Length; ++i)
             {
-                tmpby[i * 2] = (Byte)src[i];
-                tmpby[i * 2 + 1] = (Byte)(src[i] >> 8);
+                tmpByte[i * 2] = (Byte)src[i];
+                tmpByte[i * 2 + 1] = (Byte)(src[i] >> 8);
             }
 
-            return this.compress(tmpby);
+            return this.compress(tmpByte);
         }
 
         /// <summary>

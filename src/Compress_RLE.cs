@@ -81,11 +81,11 @@ namespace RLE_Compress
 
         private RLE_SameDiffBlock findSameData(UInt16[] src, int sIndex)
         {
-            int i = 0x7fff;
+            int maxBlockLength = 0x7fff;
 
-            if (src.Length - sIndex > i)
+            if (src.Length - sIndex > maxBlockLength)
             {
-                UInt16[] tmp = new UInt16[i];
+                UInt16[] tmp = new UInt16[maxBlockLength];
                 Array.Copy(src, sIndex, tmp, 0, tmp.Length);
                 RLE_SameDiffBlock retVal = this.findMaxSameData(tmp, 0);
 

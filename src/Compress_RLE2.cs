@@ -82,11 +82,11 @@ namespace RLE_Compress
         private RLE_SameDiffBlock findSameData(UInt16[] src, int sIndex)
         {
             // (0x80 * 0x200 + 0x80) 최대크기 이상은 나눠서 처리
-            int i = 0x80 * 0x200 + 0x7e/*정확한 값을 넣을 경우 오버플로우가 발생하므로 작게 계산함*/;
+            int maxBlockLength = 0x80 * 0x200 + 0x7e/*정확한 값을 넣을 경우 오버플로우가 발생하므로 작게 계산함*/;
 
-            if (src.Length - sIndex > i)
+            if (src.Length - sIndex > maxBlockLength)
             {
-                UInt16[] tmp = new UInt16[i];
+                UInt16[] tmp = new UInt16[maxBlockLength];
                 Array.Copy(src, sIndex, tmp, 0, tmp.Length);
                 RLE_SameDiffBlock retVal = this.findMaxSameData(tmp, 0);
 

@@ -57,33 +57,33 @@ namespace RLE_Compress
         {
             FileStream fs = File.Open(filename, FileMode.Open);
 
-            Byte[] origStr = new Byte[fs.Length];
+            Byte[] fileData = new Byte[fs.Length];
 
-            fs.Read(origStr, 0, origStr.Length);
+            fs.Read(fileData, 0, fileData.Length);
             fs.Close();
 
             MemoryStream msNoCompress = new MemoryStream();
 
-            UInt16 nImgCount = BitConverter.ToUInt16(origStr, 0);
+            UInt16 nImgCount = BitConverter.ToUInt16(fileData, 0);
             UInt32[] imageBegin = new UInt32[nImgCount];
-            Byte[] imageFormat = new Byte[2 + nImgCount * 10];
-            Array.Copy(origStr, imageFormat, imageFormat.Length);
+            Byte[] header = new Byte[2 + nImgCount * 10];
+            Array.Copy(fileData, header, header.Length);
 
 
             for (int i = 0; i < nImgCount; ++i)
             {
-                imageBegin[i] = BitConverter.ToUInt32(origStr, 2 + i * 10);
+                imageBegin[i] = BitConverter.ToUInt32(fileData, 2 + i * 10);
             }
 
 
-            msNoCompress.Write(origStr, 0, imageFormat.Length);
+            msNoCompress.Write(fileData, 0, header.Length);
 
             UInt16[] origUInt16;
-            origUInt16 = new UInt16[(origStr.Length - 2 - nImgCount * 10) / 2];
+            origUInt16 = new UInt16[(fileData.Length - 2 - nImgCount * 10) / 2];
 
             for (int i = 0; i < origUInt16.Length; ++i)
             {
-                origUInt16[i] = (UInt16)((UInt16)origStr[2 + nImgCount * 10 + i * 2] | (UInt16)((UInt16)origStr[2 + nImgCount * 10 + i * 2 + 1] << 8));
+                origUInt16[i] = (UInt16)((UInt16)fileData[2 + nImgCount * 10 + i * 2] | (UInt16)((UInt16)fileData[2 + nImgCount * 10 + i * 2 + 1] << 8));
             }
 
             Stream s = this.decompress(origUInt16);
@@ -95,7 +95,7 @@ namespace RLE_Compress
             msNoCompress.Write(b, 0, b.Length);
             msNoCompress.Seek(0, SeekOrigin.Begin);
 
-            msNoCompress.Write(imageFormat, 0, imageFormat.Length);
+            msNoCompress.Write(header, 0, header.Length);
             msNoCompress.Seek(0, SeekOrigin.Begin);
 
             return msNoCompress;

@@ -18,7 +18,7 @@ namespace RLE_Compress
             set;
         }
 
-        public RLE_SameDiffBlock(UInt16[] src, int sameIndex, int sameLenght)
+        public RLE_SameDiffBlock(UInt16[] src, int sameIndex, int sameLength)
         {
             this.sameBlock = new MemoryStream();
             this.diffBlock = new MemoryStream();
@@ -37,9 +37,9 @@ namespace RLE_Compress
                 {
                     diffBlock.Write(tmpByte, 0, sameIndex * 2);
                 }
-                if (sameLenght != 0)
+                if (sameLength != 0)
                 {
-                    sameBlock.Write(tmpByte, sameIndex * 2, sameLenght * 2);
+                    sameBlock.Write(tmpByte, sameIndex * 2, sameLength * 2);
                 }
             }
 
