@@ -22,7 +22,7 @@ namespace RLE_Compress
                 UInt16 value = (UInt16)(compressData[idx] & 0x7fff);
                 Byte[] decompData = new Byte[value * 2];
 
-                if ((compressData[idx] & (UInt16)0x8000) == (UInt16)0x8000)
+                if ((compressData[idx] & 0x8000) == 0x8000)
                 {
                     for (int i = 0; i < value; ++i)
                     {
@@ -83,7 +83,7 @@ namespace RLE_Compress
 
             for (int i = 0; i < origUInt16.Length; ++i)
             {
-                origUInt16[i] = (UInt16)((UInt16)fileData[2 + nImgCount * 10 + i * 2] | (UInt16)((UInt16)fileData[2 + nImgCount * 10 + i * 2 + 1] << 8));
+                origUInt16[i] = (UInt16)(fileData[2 + nImgCount * 10 + i * 2] | fileData[2 + nImgCount * 10 + i * 2 + 1] << 8);
             }
 
             Stream s = this.decompress(origUInt16);
